@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class GameDownloadPathList
+{
+    public string DefaultDownloadFolder;
+    public List<GameDownloadPath> Paths = new List<GameDownloadPath>();
+}
