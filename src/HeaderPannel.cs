@@ -6,7 +6,6 @@ using System;
 using TMPro;
 using Microsoft.MixedReality.WebView;
 using System.Collections;
-using DG.Tweening;
 
 public class HeaderPannel : MonoBehaviour
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using static UnityEngine.Networking.UnityWebRequest;
 using File = System.IO.File;
+using Debug = UnityEngine.Debug;
 
 public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
 {
@@ -137,7 +138,7 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
 
     void PreparingDesktopUpdate()
     {
-        _installer.InstallGame(_updatePackagePath, onEntracted: (onsuccess) =>
+        _installer.InstallGame(_updatePackagePath, result: (onsuccess) =>
         {
             if (onsuccess)
             {

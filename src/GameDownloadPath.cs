@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class GameDownloadPath
+{
+    public string GameName;
+    public string DownloadPath;
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a Singleton whose object is kept across scene loads.
+/// </summary>
+public interface IPersistentSingleton
+{
+}
