@@ -65,6 +65,12 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData { }
 
+    public class EventSystem
+    {
+        public static EventSystem current { get; } = new EventSystem();
+        public GameObject currentSelectedGameObject { get; internal set; }
+    }
+
     public enum EventTriggerType { PointerDown = 2, PointerUp = 3, BeginDrag = 13, EndDrag = 14 }
 
     public class EventTrigger : MonoBehaviour
@@ -106,11 +112,10 @@ namespace UnityEngine.UI
 
     public class Selectable : Component
     {
-        internal static Selectable s_selected;
         public bool interactable = true;
 
         public Image image => GetComponent<Image>();
-        public void Select() => s_selected = this;
+        public void Select() => EventSystems.EventSystem.current.currentSelectedGameObject = gameObject;
     }
 
     public class Button : Selectable
@@ -167,7 +172,7 @@ namespace TMPro
 
         public ContentType contentType;
         public string text = "";
-        public bool isFocused => s_selected == this;
+        public bool isFocused => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == gameObject;
         public void ForceLabelUpdate() { }
     }
 }
