@@ -75,6 +75,7 @@ public sealed class Launch : IDisposable
         var clock = Stopwatch.StartNew();
         while (!condition() && clock.Elapsed.TotalSeconds < 15) Frames(0);
         Assert.True(condition(), $"Never saw {text}:\n{Commands.Show()}\n{Log}");
+        Frames(0.1f);
         return Commands.Show();
     }
 
@@ -88,7 +89,8 @@ public sealed class Launch : IDisposable
     public string Catalogue()
     {
         SignIn();
-        return Until("Word Builder", () => Commands.Show().Contains("Word Builder") && Hybrid != null);
+        return Until("all games", () => Hybrid != null &&
+            new[] { "Math Quest [", "Ocean Life [", "Star Gazer [", "Word Builder [" }.All(Commands.Show().Contains));
     }
 
     public static bool Active(string path) => Commands.Find(path) != null;
