@@ -82,9 +82,10 @@ public static class Commands
         return screen.ToString();
     }
 
+    /// <summary>The last match: of two popups, the one drawn on top.</summary>
     public static GameObject Find(string path)
     {
-        var found = Objects().FirstOrDefault(o => o.path == path || o.path.EndsWith("/" + path)).go;
+        var found = Objects().LastOrDefault(o => o.path == path || o.path.EndsWith("/" + path)).go;
         if (found == null) Console.WriteLine("No active object at " + path);
         return found;
     }
