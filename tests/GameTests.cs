@@ -13,6 +13,19 @@ public class GameTests
         return launch.Until("is sucessfully downloaded");
     }
 
+    /// <summary>Installs the hybrid classroom at 1.0, puts 1.1 on the backend and starts again.</summary>
+    static Launch InstalledWithANewerPackage()
+    {
+        var launch = new Launch();
+        launch.Catalogue();
+        Install(launch);
+        var catalogue = Path.Combine(launch.Data, "catalogue.json");
+        File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("HYBRID-CLASSROOM_1.0", "HYBRID-CLASSROOM_1.1"));
+        var next = launch.Restart();
+        next.Catalogue();
+        return next;
+    }
+
     [Fact]
     public void DownloadShowsProgressExtractsTheGameOnTheMainThreadAndRecordsItsFolder()
     {
@@ -60,13 +73,7 @@ public class GameTests
     [Fact]
     public void ANewerPackageIsFlaggedAtStartAndTheUpdateReplacesTheOldFolder()
     {
-        using var launch = new Launch();
-        launch.Catalogue();
-        Install(launch);
-        var catalogue = Path.Combine(launch.Data, "catalogue.json");
-        File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("HYBRID-CLASSROOM_1.0", "HYBRID-CLASSROOM_1.1"));
-        using var next = launch.Restart();
-        next.Catalogue();
+        using var next = InstalledWithANewerPackage();
         Assert.Equal("1.0", next.Hybrid.DownloadedVersion);
         next.Run("click HybridClassroomButton");
         Assert.True(Launch.Active("HybridItem/UpdateIndicator"));
@@ -83,13 +90,7 @@ public class GameTests
     [Fact]
     public void AFailedUpdateKeepsTheOldFolder()
     {
-        using var launch = new Launch();
-        launch.Catalogue();
-        Install(launch);
-        var catalogue = Path.Combine(launch.Data, "catalogue.json");
-        File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("HYBRID-CLASSROOM_1.0", "HYBRID-CLASSROOM_1.1"));
-        using var next = launch.Restart();
-        next.Catalogue();
+        using var next = InstalledWithANewerPackage();
         Directory.Delete(Path.Combine(next.Data, "packages", "HYBRID-CLASSROOM"), true);
         next.Run("click HybridClassroomButton", "click HybridItem/Play", "click Confirm");
         next.Until("Couldn't update HYBRID CLASSROOM");
