@@ -21,10 +21,20 @@ double last = 0, waitUntil = 0;
 while (!Engine.Quitting)
 {
     double now = clock.Elapsed.TotalSeconds;
-    if (now >= waitUntil)
+    if (now >= waitUntil && lines.TryTake(out var command))
     {
-        if (lines.TryTake(out var command)) waitUntil = now + Commands.Run(command);
-        else if (lines.IsCompleted) Application.Quit();
+        try
+        {
+            waitUntil = now + Commands.Run(command);
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException)
+        {
+            Console.WriteLine("Bad command: " + e.Message);
+        }
+    }
+    else if (now >= waitUntil && lines.IsCompleted)
+    {
+        Application.Quit();
     }
     Engine.Step((float)(now - last));
     last = now;

@@ -47,6 +47,18 @@ public class GameTests
     }
 
     [Fact]
+    public void ABadArchiveIsReportedAsAFailedInstall()
+    {
+        using var launch = new Launch();
+        var zip = Path.Combine(launch.Persistent, "bad.zip");
+        File.WriteAllText(zip, "not a zip");
+        bool? installed = null;
+        new DesktopInstaller().InstallGame(zip, result => installed = result);
+        launch.Until("a result", () => installed != null);
+        Assert.False(installed);
+    }
+
+    [Fact]
     public void AFailedDownloadSaysSoAndLeavesNoFolder()
     {
         using var launch = new Launch();

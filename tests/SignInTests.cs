@@ -100,6 +100,11 @@ public class SignInTests
             Assert.False(File.Exists(saved));
             Assert.Equal(0, SubscriptionManager.Instance.MaxSelectedItems);
         }
+        using (var expired = new Launch(before: server => server.SetPlan("alice", "silver", "expired")))
+        {
+            expired.SignIn();
+            expired.Until("Your subscription is not active");
+        }
         using var paid = new Launch(before: server => server.SetPlan("alice", "silver", "active"));
         paid.SignIn();
         Assert.Contains("Information \"Selected games: 0 of 12\"", paid.Until("Selected games"));
