@@ -103,12 +103,7 @@ namespace UnityEngine
             foreach (var b in go._components.OfType<MonoBehaviour>().ToList())
             {
                 if (on) Wake(b);
-                else if (b._enabled)
-                {
-                    b._enabled = false;
-                    Send(b, "OnDisable");
-                    StopCoroutines(b);
-                }
+                else Disable(b);
             }
             foreach (var t in go.transform._children.ToList())
                 if (t.gameObject._active) Activation(t.gameObject, on);
@@ -125,6 +120,14 @@ namespace UnityEngine
             if (b._destroyed || !b.gameObject.activeInHierarchy) return;
             b._enabled = true;
             Send(b, "OnEnable");
+        }
+
+        static void Disable(MonoBehaviour b)
+        {
+            if (!b._enabled) return;
+            b._enabled = false;
+            Send(b, "OnDisable");
+            StopCoroutines(b);
         }
 
         /// <summary>Calls a message on the most-derived class that declares it, private ones included.</summary>
@@ -189,11 +192,7 @@ namespace UnityEngine
             }
             if (obj is MonoBehaviour b)
             {
-                if (b._enabled)
-                {
-                    b._enabled = false;
-                    Send(b, "OnDisable");
-                }
+                Disable(b);
                 if (b._awake) Send(b, "OnDestroy");
                 StopCoroutines(b);
             }
