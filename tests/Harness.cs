@@ -79,9 +79,10 @@ public sealed class Launch : IDisposable
         return Commands.Show();
     }
 
+    /// <summary>Types the credentials and presses Enter, unless a saved session signs in by itself.</summary>
     public string SignIn(string user = "alice", string password = "alice-pass")
     {
-        Run("type Username " + user, "type Password " + password, "key Return");
+        if (PlayerPrefs.GetString("userName") == "") Run("type Username " + user, "type Password " + password, "key Return");
         return Until("ExploreList");
     }
 

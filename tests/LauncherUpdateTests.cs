@@ -5,14 +5,25 @@ using Xunit;
 
 public class LauncherUpdateTests
 {
+    /// <summary>
+    /// The screen in the middle of a frame: after Start, before coroutines and Destroy. A small package can
+    /// arrive within the frame after the click, and the update UI closes at that frame's end.
+    /// </summary>
+    class MidFrame : MonoBehaviour
+    {
+        public string Screen;
+        void Update() => Screen = Commands.Show();
+    }
+
     [Fact]
     public void ANewerLauncherIsOfferedDownloadedExtractedAndScriptedForARestart()
     {
         using var launch = new Launch();
         launch.Catalogue();
         Assert.Matches("File size: [1-9][0-9]*\"", launch.Until("New update available on launcher!"));
+        var midFrame = new GameObject("MidFrame").AddComponent<MidFrame>();
         launch.Run("click Confirm");
-        Assert.Matches("Status \"Updating\\.*\"\n  Percent \"[0-9]+%\"", Commands.Show());
+        Assert.Matches("Status \"Updating\\.*\"\n  Percent \"[0-9]+%\"", midFrame.Screen);
         launch.Until("Do you want to restart the app to apply the update?");
         string updates = Path.Combine(launch.Persistent, "Updates"), app = Path.GetDirectoryName(Application.dataPath);
         var script = File.ReadAllLines(Path.Combine(updates, "Updater.bat"));

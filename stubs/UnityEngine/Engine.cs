@@ -71,9 +71,10 @@ namespace UnityEngine
             foreach (var b in Behaviours().ToList()) Send(b, "OnApplicationQuit");
         }
 
-        /// <summary>Destroys every object, kept ones too, so that a new scene starts clean.</summary>
+        /// <summary>Destroys every object, kept ones too, and ends the requests under way, so that a new scene starts clean.</summary>
         public static void Reset()
         {
+            Networking.UnityWebRequest.CancelAll();
             foreach (var t in Roots.ToList()) Kill(t.gameObject);
             Roots.Clear();
             s_coroutines.Clear();

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -15,6 +16,7 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         static readonly HttpClient s_client = new HttpClient();
+        static CancellationTokenSource s_cancel = new CancellationTokenSource();
         readonly Dictionary<string, string> _requestHeaders = new Dictionary<string, string>();
         readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public string url, method;
@@ -37,10 +39,22 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, "HEAD");
         public void SetRequestHeader(string name, string value) => _requestHeaders[name] = value;
         public string GetResponseHeader(string name) => _responseHeaders.TryGetValue(name, out var value) ? value : null;
-        public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { webRequest = this, _task = Task.Run(Send) };
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            var token = s_cancel.Token;
+            return new UnityWebRequestAsyncOperation { webRequest = this, _task = Task.Run(() => Send(token)) };
+        }
+
+        /// <summary>Ends the requests still under way, as the end of the player's process does.</summary>
+        internal static void CancelAll()
+        {
+            s_cancel.Cancel();
+            s_cancel = new CancellationTokenSource();
+        }
+
         public void Dispose() { }
 
-        async Task Send()
+        async Task Send(CancellationToken token)
         {
             try
             {
@@ -49,7 +63,7 @@ namespace UnityEngine.Networking
                 foreach (var header in _requestHeaders)
                     if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value))
                         request.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                using var response = await s_client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
+                using var response = await s_client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token);
                 responseCode = (long)response.StatusCode;
                 foreach (var header in response.Headers.Concat(response.Content.Headers))
                     _responseHeaders[header.Key] = string.Join(",", header.Value);
