@@ -71,7 +71,7 @@ namespace UnityEngine
             foreach (var b in Behaviours().ToList()) Send(b, "OnApplicationQuit");
         }
 
-        /// <summary>Destroys every object, kept ones too, and ends the requests under way, so that a new scene starts clean.</summary>
+        /// <summary>Destroys every object, kept ones too, and ends the requests under way and their connections, so that a new scene starts clean.</summary>
         public static void Reset()
         {
             Networking.UnityWebRequest.CancelAll();

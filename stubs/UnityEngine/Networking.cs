@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -15,8 +14,7 @@ namespace UnityEngine.Networking
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
-        static readonly HttpClient s_client = new HttpClient();
-        static CancellationTokenSource s_cancel = new CancellationTokenSource();
+        static HttpClient s_client = new HttpClient();
         readonly Dictionary<string, string> _requestHeaders = new Dictionary<string, string>();
         readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public string url, method;
@@ -41,20 +39,20 @@ namespace UnityEngine.Networking
         public string GetResponseHeader(string name) => _responseHeaders.TryGetValue(name, out var value) ? value : null;
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            var token = s_cancel.Token;
-            return new UnityWebRequestAsyncOperation { webRequest = this, _task = Task.Run(() => Send(token)) };
+            var client = s_client;
+            return new UnityWebRequestAsyncOperation { webRequest = this, _task = Task.Run(() => Send(client)) };
         }
 
-        /// <summary>Ends the requests still under way, as the end of the player's process does.</summary>
+        /// <summary>Ends the requests still under way and their connections, as the end of the player's process does.</summary>
         internal static void CancelAll()
         {
-            s_cancel.Cancel();
-            s_cancel = new CancellationTokenSource();
+            s_client.Dispose();
+            s_client = new HttpClient();
         }
 
         public void Dispose() { }
 
-        async Task Send(CancellationToken token)
+        async Task Send(HttpClient client)
         {
             try
             {
@@ -63,7 +61,7 @@ namespace UnityEngine.Networking
                 foreach (var header in _requestHeaders)
                     if (!request.Headers.TryAddWithoutValidation(header.Key, header.Value))
                         request.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                using var response = await s_client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, token);
+                using var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
                 responseCode = (long)response.StatusCode;
                 foreach (var header in response.Headers.Concat(response.Content.Headers))
                     _responseHeaders[header.Key] = string.Join(",", header.Value);

@@ -51,8 +51,6 @@ public class BackendServer
     void Handle(HttpListenerContext ctx)
     {
         var res = ctx.Response;
-        // Each connection closes after its answer, so no client keeps one to a server that has stopped.
-        res.KeepAlive = false;
         try
         {
             var (status, type, body) = Route(ctx.Request);
