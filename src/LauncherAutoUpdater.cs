@@ -82,7 +82,11 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
 
     string GetDownloadUrl(ContentMetadata metadata)
     {
+#if UNITY_STANDALONE_OSX
+        return metadata.Launcher.MacUrl;
+#else
         return metadata.Launcher.WindowsUrl;
+#endif
     }
 
     void ShowConfirmationPopup(string message, Action onConfirm, Action onCancel = null)
@@ -140,9 +144,8 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
     {
         _installer.InstallGame(_updatePackagePath, result: (onsuccess) =>
         {
-            if (onsuccess)
+            if (onsuccess && CreateUpdateScript())
             {
-                CreateUpdateScript();
                 ShowConfirmationPopup("Update downloaded. Do you want to restart the app to apply the update?", () =>
                 {
                     RunUpdateAndQuit();
@@ -152,26 +155,28 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
 
     }
 
-    void CreateUpdateScript()
+    bool CreateUpdateScript()
     {
 #if UNITY_STANDALONE_WIN
         string updaterScriptPath = Path.Combine(_updateDirectory, "Updater.bat");
-        CreateWindowsUpdateScript(updaterScriptPath);
+        return CreateWindowsUpdateScript(updaterScriptPath);
 #elif UNITY_STANDALONE_OSX
 
         string updaterScriptPath = Path.Combine(_updateDirectory, "Updater.sh");
-        CreateMacUpdateScript(updaterScriptPath);
+        return CreateMacUpdateScript(updaterScriptPath);
+#else
+        return true;
 #endif
     }
 
-    void CreateWindowsUpdateScript(string updaterScriptPath)
+    bool CreateWindowsUpdateScript(string updaterScriptPath)
     {
         string filePath= Directory.GetFiles(_extractedDir, "*.exe", SearchOption.AllDirectories).FirstOrDefault();
 
         if (filePath == null)
         {
             Debug.LogError("No .exe file found in the extracted directory.");
-            return;
+            return false;
         }
 
         string destinationPath = Directory.GetParent(filePath)?.FullName;
@@ -201,16 +206,17 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
 
             writer.WriteLine("exit");
         }
+        return true;
     }
 
-    void CreateMacUpdateScript(string updaterScriptPath)
+    bool CreateMacUpdateScript(string updaterScriptPath)
     {
         string archiveFilePath = Directory.GetDirectories(_extractedDir, "*.app", SearchOption.AllDirectories).FirstOrDefault();
 
         if (archiveFilePath == null)
         {
             Debug.LogError("No .app file found in the extracted directory.");
-            return;
+            return false;
         }
 
         string appFileName = Path.GetFileNameWithoutExtension(_updatePackagePath) + ".app";
@@ -264,6 +270,7 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
         });
 
         Debug.Log("Update script created and made executable.");
+        return true;
     }
 
 
@@ -279,12 +286,21 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
             WindowStyle = ProcessWindowStyle.Hidden,
             CreateNoWindow = true
         });
+#elif UNITY_STANDALONE_OSX
+        string updaterScriptPath = Path.Combine(_updateDirectory, "Updater.sh");
+        Process.Start(new ProcessStartInfo()
+        {
+            FileName = "/bin/bash",
+            ArgumentList = { updaterScriptPath },
+            UseShellExecute = false,
+            CreateNoWindow = true
+        });
 #elif UNITY_ANDROID
         AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
         AndroidJavaObject context = currentActivity.Call<AndroidJavaObject>("getApplicationContext");
-        AndroidJavaClass packageManager = context.Call<AndroidJavaClass>("getPackageManager");
+        AndroidJavaObject packageManager = context.Call<AndroidJavaObject>("getPackageManager");
 
         AndroidJavaObject intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", Application.identifier);
         intent.Call<AndroidJavaObject>("setFlags", 0x10000000);

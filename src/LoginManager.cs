@@ -87,6 +87,10 @@ public class LoginManager : Singleton<LoginManager>
         {
             loginButton.interactable = true;
         }
+        else
+        {
+            loginButton.interactable = false;
+        }
 
         //NEXT
         if (LoginPanel.activeInHierarchy)

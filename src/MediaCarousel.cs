@@ -29,7 +29,7 @@ public class MediaCarousel : MonoBehaviour
         }
     }
 
-    public void SpawnPreviewButon(string imageUrl = null, string videoUrl = null, MediaCarouselExample mediaCarouselData = null)
+    public PreviewButton SpawnPreviewButon(string imageUrl = null, string videoUrl = null, MediaCarouselExample mediaCarouselData = null)
     {
         PreviewButton previewButton = Instantiate(previewButtonPrefab, previewContainer);
         previewButtons.Add(previewButton);
@@ -50,6 +50,7 @@ public class MediaCarousel : MonoBehaviour
         {
             StartCoroutine(mediaCarouselData.GetSpriteCoroutine(videoUrl, (sprite) => OnPreviewSpawned(previewButton, sprite, videoUrl)));
         }
+        return previewButton;
     }
 
     private void OnPreviewSpawned(PreviewButton previewButton, Sprite sprite, string videoUrl = null)
@@ -58,7 +59,8 @@ public class MediaCarousel : MonoBehaviour
         {
             Debug.Log("Destroyed");
             previewButtons.Remove(previewButton);
-            Destroy(previewButton.gameObject.gameObject);
+            if (previewButton != null)
+                Destroy(previewButton.gameObject.gameObject);
             UpdateCarousel();
             return;
         }
@@ -81,12 +83,14 @@ public class MediaCarousel : MonoBehaviour
 
     public void NextItem()
     {
+        if (previewButtons.Count == 0) return;
         currentIndex = (currentIndex + 1) % previewButtons.Count;
         UpdateCarousel();
     }
 
     public void PreviousItem()
     {
+        if (previewButtons.Count == 0) return;
         currentIndex = (currentIndex - 1 + previewButtons.Count) % previewButtons.Count;
         UpdateCarousel();
     }
@@ -162,7 +166,7 @@ public class MediaCarousel : MonoBehaviour
         float viewportMaxX = viewportCorners[3].x;
         int max = previewButtons.Count - 1;
         // Calculate the container position for the selected button
-        var left = Mathf.Lerp(_offset, -_offset, (float)currentIndex / (float)(max));
+        var left = Mathf.Lerp(_offset, -_offset, (float)currentIndex / (float)Mathf.Max(max, 1));
         float leftOverflow = viewportMinX - buttonMinX;
         float rightOverflow = buttonMaxX - viewportMaxX;
         if (leftOverflow > 0 || rightOverflow > 0)

@@ -66,9 +66,12 @@ public class MediaCarouselExample : MonoBehaviour
     /// </summary>
     public IEnumerator FillMediaItemsRandomly(string ImageUrl = null,Content content = null)
     {
-        //Initializing contents
-        this.videoUrls = content.VideoUrls;
-        this.imageUrls = content.ImageUrls;
+        //Initializing contents; without content the serialized URLs are used
+        if (content != null)
+        {
+            this.videoUrls = content.VideoUrls;
+            this.imageUrls = content.ImageUrls;
+        }
         ImageUrl = this.imageUrls[0];
 
         items.Clear();
@@ -79,7 +82,7 @@ public class MediaCarouselExample : MonoBehaviour
         // Adding Image Preview Button to carousel
         if (ImageUrl!= null)
         {
-            mediaCarousel.SpawnPreviewButon(ImageUrl,null,this);
+            items.Add(mediaCarousel.SpawnPreviewButon(ImageUrl,null,this));
         }
         
 
@@ -113,11 +116,11 @@ public class MediaCarouselExample : MonoBehaviour
 
             if (type == "image" && index >= 0 && index < imageUrls.Length)
             {
-                mediaCarousel.SpawnPreviewButon(imageUrls[index] ,null,this);
+                items.Add(mediaCarousel.SpawnPreviewButon(imageUrls[index] ,null,this));
             }
             else if (type == "video" && index >= 0 && index < videoUrls.Length)
             {
-                mediaCarousel.SpawnPreviewButon(null,videoUrls[index],this);
+                items.Add(mediaCarousel.SpawnPreviewButon(null,videoUrls[index],this));
             }
         }   
         // Everything is spawned synchronously; this single yield only lets the method run as a

@@ -241,7 +241,7 @@ public class MyGameItem : MonoBehaviour, IItem
     /// </summary>
     public void OpenSingleGamePage()
     {
-        _singleGamepage.Setup(_content, null);
+        _singleGamepage.Setup(_content, _exploreItem);
     }
 
     #endregion

@@ -1,3 +1,4 @@
+using alter.learning;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -70,7 +71,10 @@ public class SingleGamepage : MonoBehaviour
             ShowConfirmationPopup("Do you want to add " + _content.GameName + " to your subscription?.",
                 "Note: Games can't be changed until the subscription renews.", () =>
                 {
-                    _exploreItem.ForceToggleOn();
+                    if (_exploreItem != null)
+                        _exploreItem.ForceToggleOn();
+                    else
+                        DownloadController.Instance.AddSelectedGame(_content);
                     Debug.Log("Add selected game");
                     // The colour only changes on confirm, and cancelling restores the default
                     // colour.

@@ -98,8 +98,9 @@ public abstract class Singleton<T> : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Any destroyed instance of T, including a duplicate removed in Awake, sets the flag, so
+        // Only the registered instance sets the flag, not a duplicate removed in Awake, so
         // Instance returns null until an instance of T is enabled again.
-        _isApplicationQuitting = true;
+        if (_instance == this)
+            _isApplicationQuitting = true;
     }
 }

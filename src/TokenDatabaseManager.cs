@@ -44,6 +44,7 @@ public class TokenDatabaseManager
     {
         public string Jwt
         {
+            get => jwt;
             set => jwt = value;
         }
 

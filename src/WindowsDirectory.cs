@@ -33,9 +33,9 @@ public class WindowsDirectory : IPlatformDirectory
     {
         if (Directory.Exists(dirPath))
         {
-            // A folder with no executable, including one whose search failed, is deleted with all
-            // its contents and its saved path removed.
-            if (string.IsNullOrEmpty(SearchForExecutableFile(dirPath)))
+            // A folder with no executable is deleted with all its contents and its saved path
+            // removed; one whose search failed (null) is kept.
+            if (SearchForExecutableFile(dirPath) == "")
             {
                 Directory.Delete(dirPath, true);
                 _platformDirectory.RemoveGameDownloadPath(content.GameName);
@@ -80,8 +80,8 @@ public class WindowsDirectory : IPlatformDirectory
         }
         catch
         {
-            // Any error is reported as no executable.
-            return ""; // Return empty string if an error occurs
+            // An error is reported as null, apart from no executable.
+            return null; // Return null if an error occurs
         }
     }
 

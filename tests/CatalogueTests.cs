@@ -30,6 +30,7 @@ public class CatalogueTests
         Assert.Contains("GameName \"Star Gazer\"", screen);
         Assert.Contains("Description \"Explore the night sky.\"", screen);
         Assert.Contains("Index \"1 of 1\"", screen);
+        Assert.False(float.IsNaN(((RectTransform)Commands.Find("SingleGamePage/Carousel/Previews/Viewport/Container").transform).anchoredPosition.x));
         launch.Run("click CloseButton");
         Assert.False(Launch.Active("SingleGamePage"));
     }

@@ -7,6 +7,15 @@ public class GameTests
 {
     static string Paths(Launch launch) => File.ReadAllText(Path.Combine(launch.Persistent, "gameDownloadPaths.json"));
 
+    /// <summary>Makes the game's folder at 1.0 and records it as its download folder.</summary>
+    static string Recorded(string game)
+    {
+        var folder = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, game.Replace(' ', '-') + "_1.0")).FullName;
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "gameDownloadPaths.json"),
+            "{\"Paths\":[{\"GameName\":\"" + game + "\",\"DownloadPath\":\"" + folder + "\"}]}");
+        return folder;
+    }
+
     static string Install(Launch launch)
     {
         launch.Run("click HybridClassroomButton", "click HybridItem/Download", "click Confirm");
@@ -146,15 +155,26 @@ public class GameTests
     }
 
     [Fact]
+    public void AnInstalledUnpickedGameOpenedFromMyGamesCanBePicked()
+    {
+        using var launch = new Launch(before: server =>
+        {
+            server.SetPlan("alice", "silver", "active");
+            File.WriteAllText(Path.Combine(Recorded("Ocean Life"), "Ocean-Life.exe"), "");
+        });
+        launch.Catalogue();
+        launch.Run("click MyGamesButton", "click MyGamesList/Ocean Life/Open", "click SelectButton", "click Confirm");
+        launch.Run("click CloseButton", "click ExploreButton");
+        var screen = Commands.Show();
+        Assert.Contains("Information \"Selected games: 1 of 12\"", screen);
+        Assert.Contains("Name \"Ocean Life\"\n          Toggle [toggle on]", screen);
+    }
+
+    [Fact]
     public void ARecordedFolderWithoutAnExecutableIsDeletedAtStart()
     {
         string folder = null;
-        using var launch = new Launch(before: _ =>
-        {
-            folder = Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Star-Gazer_1.0")).FullName;
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "gameDownloadPaths.json"),
-                "{\"Paths\":[{\"GameName\":\"Star Gazer\",\"DownloadPath\":\"" + folder + "\"}]}");
-        });
+        using var launch = new Launch(before: _ => folder = Recorded("Star Gazer"));
         launch.Catalogue();
         Assert.False(Directory.Exists(folder));
         Assert.DoesNotContain("Star Gazer", Paths(launch));

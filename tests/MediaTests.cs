@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -30,6 +32,18 @@ public class MediaTests
         Assert.False(Launch.Active("Carousel/MainImage"));
         launch.Until("playing", () => Object.FindObjectOfType<VideoPlayerController>().videoPlayer.isPlaying);
         Assert.Contains($"{video} [button selected] [image sprite 1920x1080]", launch.Until("sprite 1920x1080"));
+    }
+
+    [Fact]
+    public void TheCarouselTakesNoMoreThanEightItems()
+    {
+        using var launch = new Launch();
+        var catalogue = Path.Combine(launch.Data, "catalogue.json");
+        File.WriteAllText(catalogue, File.ReadAllText(catalogue).Replace("[\"files/star-gazer-1.png\"]",
+            "[" + string.Join(",", Enumerable.Repeat("\"files/star-gazer-1.png\"", 10)) + "]"));
+        launch.Catalogue();
+        launch.Run("click ExploreList/Star Gazer");
+        Assert.Contains("Index \"1 of 8\"", launch.Until("GameImage [image sprite"));
     }
 
     [Fact]

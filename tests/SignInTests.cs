@@ -49,6 +49,17 @@ public class SignInTests
     }
 
     [Fact]
+    public void ASecondManagerIsDestroyedAndTheFirstStaysTheInstance()
+    {
+        using var launch = new Launch();
+        var first = APIManager.Instance;
+        var second = new GameObject("Second").AddComponent<APIManager>();
+        launch.Frames(0.1f);
+        Assert.True(second == null);
+        Assert.Same(first, APIManager.Instance);
+    }
+
+    [Fact]
     public void ASavedSessionSignsInByItselfAtTheNextStart()
     {
         using var launch = new Launch();

@@ -59,6 +59,7 @@ namespace UnityEngine
     {
         public static float Clamp(float value, float min, float max) => Math.Max(min, Math.Min(max, value));
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0, 1);
+        public static int Max(int a, int b) => Math.Max(a, b);
     }
 
     public static class Time
