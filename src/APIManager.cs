@@ -39,12 +39,12 @@ public class APIManager : Singleton<APIManager>
     /// Writes the body to savePath, creating its folder, and reports progress from 0 to 1 to the
     /// caller while it runs.
     /// </summary>
-    public void DownloadFile(string url, string savePath, Action<string> onsuccess, Action<string> onError, IItem caller)
+    public void DownloadFile(string url, string savePath, Action<string> onSuccess, Action<string> onError, IItem caller)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(savePath));
         UnityWebRequest request = new UnityWebRequest(APIConfig.Instance.GetEndpoint(url), "GET",
             new DownloadHandlerFile(savePath));
-        StartCoroutine(SendRequest(request, null, () => onsuccess?.Invoke(savePath), onError, caller));
+        StartCoroutine(SendRequest(request, null, () => onSuccess?.Invoke(savePath), onError, caller));
     }
 
     private IEnumerator SendRequest(UnityWebRequest request, Dictionary<string, string> headers, Action onSuccess,

@@ -60,7 +60,7 @@ public class AlLauncher : Singleton<AlLauncher>
     /// Folder is "&lt;download folder&gt;/&lt;name with hyphens&gt;_&lt;LatestVersion&gt;", e.g.
     /// "My Game" at 1.2 becomes "My-Game_1.2".
     /// </summary>
-    public void DownloadAndInstallGame(Content content, Action<string> onSucess, Action<string> onError, IItem caller)
+    public void DownloadAndInstallGame(Content content, Action<string> onSuccess, Action<string> onError, IItem caller)
     {
         content.gameFolder = Path.Combine(PlatformDirectoryManager.Instance.GetDefaultDownloadFolderPath(),
             ReplaceSpacesWithHyphens(content.GameName) + "_" + content.LatestVersion);
@@ -76,7 +76,7 @@ public class AlLauncher : Singleton<AlLauncher>
                     {
                         if (result)
                         {
-                            onSucess?.Invoke("Sucess");
+                            onSuccess?.Invoke("Sucess");
                         }
                         else
                         {
@@ -100,7 +100,7 @@ public class AlLauncher : Singleton<AlLauncher>
         DeleteFolder(content.gameFolder);
     }
 
-    public void UpdateGame(Content content, Action<string> onSucess, Action<string> onError, IItem caller)
+    public void UpdateGame(Content content, Action<string> onSuccess, Action<string> onError, IItem caller)
     {
         // Kept so the old install can be removed on success or restored into content on failure.
         var oldVersionProjectFolder = content.gameFolder;
@@ -120,7 +120,7 @@ public class AlLauncher : Singleton<AlLauncher>
                         // The old version is removed only after the new one installed, so a failed
                         // update leaves it in place.
                         DeleteFolder(oldVersionProjectFolder);
-                        onSucess?.Invoke("Sucess");
+                        onSuccess?.Invoke("Sucess");
                     }
                     else
                     {

@@ -66,7 +66,7 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
 
     void CheckForUpdate()
     {
-        _latestVersion = Singleton<PlatformDirectoryManager>.Instance.ExtractVersionFromURl(GetDownloadUrl(_metaData));
+        _latestVersion = Singleton<PlatformDirectoryManager>.Instance.ExtractVersionFromUrl(GetDownloadUrl(_metaData));
 
         if (_downloadedVersion != _latestVersion)
         {
@@ -101,10 +101,10 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
         Directory.CreateDirectory(_updateDirectory);
 
         Singleton<APIManager>.Instance.DownloadFile(downloadURL, _updatePackagePath,
-            onsuccess: (onsuccess) =>
+            onSuccess: (path) =>
             {
                 Destroy(_updateUI.gameObject);
-                OnDownloadSucess();
+                OnDownloadSuccess();
             },
             onError: (onError) =>
             {
@@ -120,7 +120,7 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
         }
     }
 
-    void OnDownloadSucess()
+    void OnDownloadSuccess()
     {
         Debug.Log("Preparing Update...");
         PreparingDesktopUpdate();

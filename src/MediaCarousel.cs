@@ -29,7 +29,7 @@ public class MediaCarousel : MonoBehaviour
         }
     }
 
-    public PreviewButton SpawnPreviewButon(string imageUrl = null, string videoUrl = null, MediaCarouselExample mediaCarouselData = null)
+    public PreviewButton SpawnPreviewButton(string imageUrl = null, string videoUrl = null, MediaCarouselExample mediaCarouselData = null)
     {
         PreviewButton previewButton = Instantiate(previewButtonPrefab, previewContainer);
         previewButtons.Add(previewButton);

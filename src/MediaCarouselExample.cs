@@ -82,7 +82,7 @@ public class MediaCarouselExample : MonoBehaviour
         // Adding Image Preview Button to carousel
         if (ImageUrl!= null)
         {
-            items.Add(mediaCarousel.SpawnPreviewButon(ImageUrl,null,this));
+            items.Add(mediaCarousel.SpawnPreviewButton(ImageUrl,null,this));
         }
         
 
@@ -116,11 +116,11 @@ public class MediaCarouselExample : MonoBehaviour
 
             if (type == "image" && index >= 0 && index < imageUrls.Length)
             {
-                items.Add(mediaCarousel.SpawnPreviewButon(imageUrls[index] ,null,this));
+                items.Add(mediaCarousel.SpawnPreviewButton(imageUrls[index] ,null,this));
             }
             else if (type == "video" && index >= 0 && index < videoUrls.Length)
             {
-                items.Add(mediaCarousel.SpawnPreviewButon(null,videoUrls[index],this));
+                items.Add(mediaCarousel.SpawnPreviewButton(null,videoUrls[index],this));
             }
         }   
         // Everything is spawned synchronously; this single yield only lets the method run as a

@@ -128,7 +128,7 @@ public class PlatformDirectoryManager : Singleton<PlatformDirectoryManager>
     /// Takes the text after the last underscore of the file name without its extension, e.g.
     /// "Game_1.2.zip" gives "1.2". No underscore, or one at the very end, gives an empty string.
     /// </summary>
-    public string ExtractVersionFromURl(string downloadUrl)
+    public string ExtractVersionFromUrl(string downloadUrl)
     {
         downloadUrl = Path.GetFileNameWithoutExtension(downloadUrl);
         int lastUnderscoreIndex = downloadUrl.LastIndexOf('_');

@@ -89,14 +89,14 @@ public class Rectsizetesting : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.Space))
         {
             // Update debug panel with positions when Space is pressed
-            CalculateCanter();
+            CalculateCenter();
 
             Debug.Log($"Pos {rectTransform.position.ToString()} LocalPos {rectTransform.localPosition.ToString()} Center" + rectTransform.rect.center.ToString());
         }
     }
 
 
-    private void CalculateCanter()
+    private void CalculateCenter()
     {
         // Throws if no Canvas is above rectTransform, unlike GetCanvasRelativeLocalPosition, which
         // checks for that case.
