@@ -26,8 +26,8 @@ public class ExploreItem : MonoBehaviour
         _gameName.text = content.GameName;
         SetToggle(isSelected);
         APIManager.Instance.GetRequest(content.ImageIcon, null,
-            onSuccess => { _gameImage.sprite = ImageLoader.OnImageDownloadSuccess(onSuccess); },
-            onError => { Debug.Log("Error is " + onError); });
+            data => { _gameImage.sprite = ImageLoader.OnImageDownloadSuccess(data); },
+            error => { Debug.Log("Error is " + error); });
     }
 
     public void SetToggle(bool isOn)

@@ -33,7 +33,7 @@ public class ExplorePage : MonoBehaviour
         return exploreItem;
     }
 
-    public ExploreItem GetExploreItemByIndex(Content content)
+    public ExploreItem GetExploreItem(Content content)
     {
         _exploreItems.TryGetValue(content.GameName, out var exploreItem);
         return exploreItem;

@@ -51,13 +51,13 @@ public class HeaderPannel : MonoBehaviour
         string downloadLink1 = "https://www.clipartkey.com/mpngs/m/199-1990726_funny-monkey-png-monkey-face-transparent.png";
         ImageLoader downloader = new ImageLoader();
         Singleton<APIManager>.Instance.GetRequest(downloadLink1, null,
-            onSuccess: (onSuccess) =>
+            onSuccess: (data) =>
             {
-                _profilePicture.sprite = ImageLoader.OnImageDownloadSuccess(onSuccess);
+                _profilePicture.sprite = ImageLoader.OnImageDownloadSuccess(data);
             },
-            onError: (onError) =>
+            onError: (error) =>
             {
-                Debug.Log("Error is " + onError);
+                Debug.Log("Error is " + error);
             });
 
         yield return null;
@@ -93,15 +93,15 @@ public class HeaderPannel : MonoBehaviour
 
     public void OpenWebsite()
     {
-        string marketplaceURL = Singleton<APIConfig>.Instance.GetEndpoint("website");
-        Application.OpenURL(marketplaceURL);
+        string websiteURL = Singleton<APIConfig>.Instance.GetEndpoint("website");
+        Application.OpenURL(websiteURL);
     }
 
     public void OpenEventTab()
     {
-        string marketplaceURL = "https://connect.example/members/" + Singleton<LoginManager>.Instance.UserNickname + "/create-event/";
+        string createEventURL = "https://connect.example/members/" + Singleton<LoginManager>.Instance.UserNickname + "/create-event/";
 
-        Application.OpenURL(marketplaceURL);
+        Application.OpenURL(createEventURL);
     }
 
     public void OpenHelpTab()

@@ -106,7 +106,7 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
                 Destroy(_updateUI.gameObject);
                 OnDownloadSuccess();
             },
-            onError: (onError) =>
+            onError: (error) =>
             {
                 _updateUI.ErrorDownloadingUpdate();
             },this);
@@ -131,9 +131,9 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
         Content content = new Content();
         content.gameFolder = _updateDirectory;
         _installer.InstallGame(_updatePackagePath, 
-            (onsuccess)=>
+            (installed)=>
             {
-                if(onsuccess)
+                if(installed)
                 Debug.Log("Update is sucess on android");
                 else
                     ClearUpdateFiles(_updateDirectory);
@@ -142,9 +142,9 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>, IItem
 
     void PreparingDesktopUpdate()
     {
-        _installer.InstallGame(_updatePackagePath, result: (onsuccess) =>
+        _installer.InstallGame(_updatePackagePath, result: (installed) =>
         {
-            if (onsuccess && CreateUpdateScript())
+            if (installed && CreateUpdateScript())
             {
                 ShowConfirmationPopup("Update downloaded. Do you want to restart the app to apply the update?", () =>
                 {

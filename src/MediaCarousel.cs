@@ -44,7 +44,7 @@ public class MediaCarousel : MonoBehaviour
 
         if (!string.IsNullOrEmpty(imageUrl))
         {
-            APIManager.Instance.GetRequest(imageUrl, null, (onsucess) => { OnPreviewSpawned(previewButton, ImageLoader.OnImageDownloadSuccess(onsucess)); });
+            APIManager.Instance.GetRequest(imageUrl, null, (data) => { OnPreviewSpawned(previewButton, ImageLoader.OnImageDownloadSuccess(data)); });
         }
         else if (!string.IsNullOrEmpty(videoUrl))
         {

@@ -54,7 +54,7 @@ public class MyGameItem : MonoBehaviour, IItem
             {
                 _progressbar.transform.parent.gameObject.SetActive(true);
                 _downloadButton.transform.localScale = Vector3.one * 0.8f;
-                AlLauncher.Instance.DownloadAndInstallGame(_content, (onsucess) => 
+                AlLauncher.Instance.DownloadAndInstallGame(_content, (message) => 
                 {
                     _progressbar.transform.parent.gameObject.SetActive(false);
                     _content.IsDownloaded = true;
@@ -62,11 +62,11 @@ public class MyGameItem : MonoBehaviour, IItem
                     UpdateButtonStates();
                     ShowPopupMessage($"{_content.GameName} is sucessfully downloaded");
                     _downloadButton.transform.localScale = Vector3.one;
-                }, (onError) =>
+                }, (error) =>
                 {
                     _progressbar.transform.parent.gameObject.SetActive(false);
                     ShowPopupMessage($"Couldn't download {_content.GameName}");
-                    Debug.LogError($"Couldn't download {_content.GameName} {onError}");
+                    Debug.LogError($"Couldn't download {_content.GameName} {error}");
                     _downloadButton.transform.localScale = Vector3.one;
 
                 }, this);
@@ -117,18 +117,18 @@ public class MyGameItem : MonoBehaviour, IItem
         {
             _progressbar.transform.parent.gameObject.SetActive(true);
             _downloadButton.transform.localScale = Vector3.one * 0.8f;
-            AlLauncher.Instance.UpdateGame(_content, (onsucess) =>
+            AlLauncher.Instance.UpdateGame(_content, (message) =>
             {
                 _progressbar.transform.parent.gameObject.SetActive(false);
                 _content.IsUpdateAvailable = false;
                 UpdateButtonStates();
                 ShowPopupMessage($"{_content.GameName} is sucessfully updated");
                 _downloadButton.transform.localScale = Vector3.one;
-            }, (onError) =>
+            }, (error) =>
             {
                 _progressbar.transform.parent.gameObject.SetActive(false);
                 ShowPopupMessage($"Couldn't update {_content.GameName}");
-                Debug.LogError($"Couldn't update {_content.GameName} {onError}");
+                Debug.LogError($"Couldn't update {_content.GameName} {error}");
                 _downloadButton.transform.localScale = Vector3.one;
 
             }, this);

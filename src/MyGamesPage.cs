@@ -33,9 +33,9 @@ public class MyGamesPage : MonoBehaviour
         var myGameItem = Instantiate(myGameItemPrefab, contentParent);
         myGameItem.name = content.GameName;
 
-        APIManager.Instance.GetRequest(content.ImageIcon, null, (onsucess) =>
+        APIManager.Instance.GetRequest(content.ImageIcon, null, (data) =>
         {
-            OnImageDownloadSuccess(onsucess, myGameItem);
+            OnImageDownloadSuccess(data, myGameItem);
         });
 
         myGameItem.Setup(content, exploreItem);

@@ -142,7 +142,7 @@ public class PlatformDirectoryManager : Singleton<PlatformDirectoryManager>
 
     public void ShowConfirmationPopup(string message1, string message2, Action onConfirm, Action onCancel)
     {
-        var prefab = Instantiate(_confirmationPopupPrefab);
-        prefab.Show(message1,message2 ,onConfirm, onCancel);
+        var popup = Instantiate(_confirmationPopupPrefab);
+        popup.Show(message1,message2 ,onConfirm, onCancel);
     }
 }

@@ -37,8 +37,8 @@ public class SingleGamepage : MonoBehaviour
         _gameDescription.text = _content.Description;
         _exploreItem = item;
         APIManager.Instance.GetRequest(_content.ImageURL, null,
-            onSuccess => { _gameImage.sprite = ImageLoader.OnImageDownloadSuccess(onSuccess); },
-            onError => { Debug.Log("Error is " + onError); });
+            data => { _gameImage.sprite = ImageLoader.OnImageDownloadSuccess(data); },
+            error => { Debug.Log("Error is " + error); });
         // Games already selected show the disabled colour from the start.
         _selectButton.image.color = _content.IsSelected ? _disableColor : _defaultColor;
         // Clearing first keeps repeated Setup calls from stacking one more OnSelectPressed per
@@ -92,8 +92,8 @@ public class SingleGamepage : MonoBehaviour
     private void ShowConfirmationPopup(string message1, string message2, System.Action onConfirm,
         System.Action onCancel)
     {
-        var prefab = Instantiate(_confirmationPopupPrefab);
-        prefab.Show(message1, message2, onConfirm, onCancel);
+        var popup = Instantiate(_confirmationPopupPrefab);
+        popup.Show(message1, message2, onConfirm, onCancel);
     }
 
     private void ShowPopupMessage(string message)

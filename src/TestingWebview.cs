@@ -21,11 +21,11 @@ public class TestingWebview : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         
         // Get the web view instance
-        WebViewFactory.GetWebView((callback) =>
+        WebViewFactory.GetWebView((view) =>
         {
             var testUrl_01 = "https://www.youtube.com/embed/XtOLyo-3tzA?si=dznMQ00aJhooY_6c";
 
-            webView = callback;
+            webView = view;
             webView.LoadURL(testUrl_01);
             // The web view texture is sized from webUI's rect with a quality factor of 2.
             webView.Resize(webUI,2f); // Resize the UI image to match the web view texture size

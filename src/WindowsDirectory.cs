@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 
 public class WindowsDirectory : IPlatformDirectory
 {
-    private PlatformDirectoryManager _platformDirectory;
+    private PlatformDirectoryManager _platformDirectoryManager;
 
     /// <summary>
     /// True when the folder name, with hyphens and underscores read as spaces and case ignored,
@@ -38,7 +38,7 @@ public class WindowsDirectory : IPlatformDirectory
             if (SearchForExecutableFile(dirPath) == "")
             {
                 Directory.Delete(dirPath, true);
-                _platformDirectory.RemoveGameDownloadPath(content.GameName);
+                _platformDirectoryManager.RemoveGameDownloadPath(content.GameName);
                 content.IsDownloaded = false;
             }
             else
@@ -89,7 +89,7 @@ public class WindowsDirectory : IPlatformDirectory
         PlatformDirectoryManager platformDirectoryManager)
     {
         // Stored first because ProcessDirectory removes paths through it.
-        _platformDirectory = platformDirectoryManager;
+        _platformDirectoryManager = platformDirectoryManager;
         // A copy of the list is needed because RemoveGameDownloadPath removes entries from the
         // live list during the loop below.
         var directories =

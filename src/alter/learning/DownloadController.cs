@@ -46,9 +46,9 @@ namespace alter.learning
             SubscriptionManager.Instance.SubscriptionChecked += FetchData;
         }
 
-        void FetchData(bool active , string Value)
+        void FetchData(bool active , string nickname)
         {
-            userIdentifier = Value;
+            userIdentifier = nickname;
             RootPath = Application.persistentDataPath;
             // GetLocalDataFullPath prefixes the current value, so a second call would nest the
             // user prefix and path again; it relies on this running once per instance.
@@ -133,7 +133,7 @@ namespace alter.learning
 
             UpdateContentSelection(content, true);
 
-            ExploreItem _exploreItem = _explorePage.GetExploreItemByIndex(content);
+            ExploreItem exploreItem = _explorePage.GetExploreItem(content);
             
             _explorePage.UpdateInformation(SubscriptionManager.Instance.MaxSelectedItems,  SubscriptionManager.Instance.SelectedItemsCount);
 
@@ -142,7 +142,7 @@ namespace alter.learning
             if (!content.IsDownloaded)
             {
                 // Spawn in MyGamesPage 
-                _myGamesPage.AddGame(content, _exploreItem);
+                _myGamesPage.AddGame(content, exploreItem);
             }
             
             
