@@ -18,7 +18,7 @@ public class AlLauncher : Singleton<AlLauncher>
     private string UserName;
     private string Password;
 
-    public static event System.Action<bool> ApplicationPause;
+    public static event Action<bool> ApplicationPause;
 
     protected override void Awake()
     {
@@ -171,8 +171,8 @@ public class AlLauncher : Singleton<AlLauncher>
 
     private void MakeFolder(string path)
     {
-        if (!System.IO.Directory.Exists(path))
-            System.IO.Directory.CreateDirectory(path);
+        if (!Directory.Exists(path))
+            Directory.CreateDirectory(path);
     }
 
     private void DeleteFolder(string path)

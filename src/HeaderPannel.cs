@@ -48,9 +48,8 @@ public class HeaderPannel : MonoBehaviour
         _userName.text = _loginManager.UserName;
         _userEmail.text = _loginManager.UserEmail;
 
-        string downloadLink1 = "https://www.clipartkey.com/mpngs/m/199-1990726_funny-monkey-png-monkey-face-transparent.png";
-        ImageLoader downloader = new ImageLoader();
-        Singleton<APIManager>.Instance.GetRequest(downloadLink1, null,
+        string profilePictureUrl = "https://www.clipartkey.com/mpngs/m/199-1990726_funny-monkey-png-monkey-face-transparent.png";
+        Singleton<APIManager>.Instance.GetRequest(profilePictureUrl, null,
             onSuccess: (data) =>
             {
                 _profilePicture.sprite = ImageLoader.OnImageDownloadSuccess(data);

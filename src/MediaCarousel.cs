@@ -37,7 +37,7 @@ public class MediaCarousel : MonoBehaviour
         int index = previewButtons.Count - 1;
         previewButton.Setup(index, this, videoUrl);
         previewButton.gameObject.name = index.ToString();
-        RectTransform parentRt = (RectTransform)previewContainer.GetComponent<RectTransform>();
+        RectTransform parentRt = previewContainer.GetComponent<RectTransform>();
         parentRt.anchoredPosition = new Vector2(500, parentRt.anchoredPosition.y);
 
         UpdateCarousel();
@@ -60,7 +60,7 @@ public class MediaCarousel : MonoBehaviour
             Debug.Log("Destroyed");
             previewButtons.Remove(previewButton);
             if (previewButton != null)
-                Destroy(previewButton.gameObject.gameObject);
+                Destroy(previewButton.gameObject);
             UpdateCarousel();
             return;
         }
@@ -148,9 +148,9 @@ public class MediaCarousel : MonoBehaviour
     {
         if (previewButtons.Count == 0) return;
 
-        RectTransform parentRt = (RectTransform)previewContainer.GetComponent<RectTransform>();
-        RectTransform buttonRt = (RectTransform)previewButtons[currentIndex].GetComponent<RectTransform>();
-        RectTransform viewportRt = (RectTransform)previewScrollRect.viewport.GetComponent<RectTransform>();
+        RectTransform parentRt = previewContainer.GetComponent<RectTransform>();
+        RectTransform buttonRt = previewButtons[currentIndex].GetComponent<RectTransform>();
+        RectTransform viewportRt = previewScrollRect.viewport.GetComponent<RectTransform>();
 
         Canvas.ForceUpdateCanvases(); // Ensure the layout is updated before getting corners
 
@@ -166,7 +166,7 @@ public class MediaCarousel : MonoBehaviour
         float viewportMaxX = viewportCorners[3].x;
         int max = previewButtons.Count - 1;
         // Calculate the container position for the selected button
-        var left = Mathf.Lerp(_offset, -_offset, (float)currentIndex / (float)Mathf.Max(max, 1));
+        var left = Mathf.Lerp(_offset, -_offset, (float)currentIndex / Mathf.Max(max, 1));
         float leftOverflow = viewportMinX - buttonMinX;
         float rightOverflow = buttonMaxX - viewportMaxX;
         if (leftOverflow > 0 || rightOverflow > 0)

@@ -211,7 +211,6 @@ public class MediaCarouselExample : MonoBehaviour
 
     private void AddMediaItem(Sprite img = null, Sprite videoPreview = null, string videoUrl = null)
     {
-        int ClosingRoundindex = items.Count;
         if (items.Count >= maxMediaItems)
         {
             return;

@@ -203,8 +203,8 @@ public class MyGameItem : MonoBehaviour, IItem
 
     private void ShowPopupMessage(string message)
     {
-        Transform top_parent = GetTopParent(transform);
-        var popup = Instantiate(_popupTextPrefab, top_parent);
+        Transform topParent = GetTopParent(transform);
+        var popup = Instantiate(_popupTextPrefab, topParent);
         popup.Show(message, -350);
     }
     /// <summary>
@@ -216,13 +216,13 @@ public class MyGameItem : MonoBehaviour, IItem
 
     public Transform GetTopParent(Transform child)
     {
-        Transform top_parent = child.transform;
-        while (top_parent.parent != null)
+        Transform topParent = child;
+        while (topParent.parent != null)
         {
-            top_parent = top_parent.parent;
+            topParent = topParent.parent;
         }
 
-        return top_parent;
+        return topParent;
     }
     /// <summary>
     /// Updates the progress of the download by setting the 'fillAmount' of the '_progressbar' UI Image component 

@@ -23,10 +23,10 @@ public class TestingWebview : MonoBehaviour
         // Get the web view instance
         WebViewFactory.GetWebView((view) =>
         {
-            var testUrl_01 = "https://www.youtube.com/embed/XtOLyo-3tzA?si=dznMQ00aJhooY_6c";
+            var testUrl = "https://www.youtube.com/embed/XtOLyo-3tzA?si=dznMQ00aJhooY_6c";
 
             webView = view;
-            webView.LoadURL(testUrl_01);
+            webView.LoadURL(testUrl);
             // The web view texture is sized from webUI's rect with a quality factor of 2.
             webView.Resize(webUI,2f); // Resize the UI image to match the web view texture size
 
@@ -70,7 +70,7 @@ public class WebViewFactory
 // Windows specific WebView adapter
 public class WindowsWebViewAdapter : IALWebView
 {
-    private Microsoft.MixedReality.WebView.WebView2 _webView;
+    private WebView2 _webView;
     private System.Action<IALWebView> _callback;
 
     public WindowsWebViewAdapter(System.Action<IALWebView> onWebViewCreated)
@@ -85,12 +85,12 @@ public class WindowsWebViewAdapter : IALWebView
         {
             // The WebView2 component lives on its own GameObject; the callback fires only when
             // WebViewReady is raised.
-            _webView = new GameObject("WebView").AddComponent<Microsoft.MixedReality.WebView.WebView2>();
+            _webView = new GameObject("WebView").AddComponent<WebView2>();
             _webView.WebViewReady += OnWebViewReady;
         }
     }
 
-    void OnWebViewReady(object sender,Microsoft.MixedReality.WebView.IWebView e)
+    void OnWebViewReady(object sender,IWebView e)
     {
         // Passes this adapter, not the event sender, so callers only see IALWebView.
         _callback?.Invoke(this);

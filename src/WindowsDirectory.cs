@@ -97,7 +97,7 @@ public class WindowsDirectory : IPlatformDirectory
                 .ToList();
         foreach (var content in contents)
         {
-            content.LatestVersion = (platformDirectoryManager.ExtractVersionFromUrl(content.WindowsDownloadUrl));
+            content.LatestVersion = platformDirectoryManager.ExtractVersionFromUrl(content.WindowsDownloadUrl);
             var fileInfo = directories.FirstOrDefault(p => p.GameName == content.GameName);
             if (fileInfo != null)
             {

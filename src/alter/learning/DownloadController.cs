@@ -325,8 +325,7 @@ namespace alter.learning
             // "<persistentDataPath>/u1_localContentData.json".
             string uniqueFileName = userIdentifier + "_" + LocalDataPath;
             
-            string gameFolder = Path.Combine(Application.persistentDataPath, uniqueFileName);
-            return gameFolder;
+            return Path.Combine(Application.persistentDataPath, uniqueFileName);
         }
 
         private void OnDestroy()
